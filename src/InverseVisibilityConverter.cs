@@ -23,10 +23,17 @@ namespace Quatetec.Toolkit
                 return Visibility.Visible;
             }
 
-            // Only int is handled here, so a double value falls through to the throw below.
             if (value is int)
             {
                 if ((int)value == 0)
+                    return Visibility.Visible;
+
+                return Visibility.Collapsed;
+            }
+
+            if (value is double)
+            {
+                if ((double)value == 0)
                     return Visibility.Visible;
 
                 return Visibility.Collapsed;

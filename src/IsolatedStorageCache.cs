@@ -82,6 +82,8 @@ namespace Quatetec.Toolkit
 								try
 								{
 									DataContractSerializer dcSerializer = new DataContractSerializer(typeof(T));
+									// SharpSerializer's try has moved the stream on, so read from the start.
+									storageFileStream.Position = 0;
 									result = dcSerializer.ReadObject(storageFileStream) as T;
 								}
 								catch(SerializationException)
@@ -173,7 +175,7 @@ namespace Quatetec.Toolkit
 			Stream result = null;
 
 			try {
-				result = await webClient.OpenReadTaskAsync(uri);
+				result = new MemoryStream(await webClient.DownloadDataTaskAsync(uri));
 			}
 			catch (WebException) { result = null; }
 
