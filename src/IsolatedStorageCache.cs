@@ -249,8 +249,9 @@ namespace Quatetec.Toolkit
 			try
 			{
 				// Any failure to reach the store is treated as the file being absent.
-				if (IsolatedStorageFile.GetUserStoreForApplication().FileExists(path))
-					return new Uri("isostore:" + path, UriKind.Absolute);
+				using (var file = IsolatedStorageFile.GetUserStoreForApplication())
+					if (file.FileExists(path))
+						return new Uri("isostore:" + path, UriKind.Absolute);
 			}
 			catch (Exception)
 			{ }
@@ -298,7 +299,10 @@ namespace Quatetec.Toolkit
 		Task<string> GetHashAsync(string uri)
 		{
 			return TaskEx.Run<string>(() => {
-				byte[] d = sha1.ComputeHash(Encoding.UTF8.GetBytes(uri));
+				byte[] d;
+				// Hashes run on pool threads, and the one SHA1 instance is not thread-safe, so one at a time.
+				lock(sha1)
+					d = sha1.ComputeHash(Encoding.UTF8.GetBytes(uri));
 				// SHA1 yields 20 bytes, which BitConverter renders as uppercase hex pairs joined
 				// by hyphens: 40 hex digits plus 19 hyphens gives a 59-character name that is safe
 				// to use as a file name.

@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
 using Quatetec.Toolkit;
@@ -166,6 +167,14 @@ public class IsolatedStorageCacheTests
 
             Assert.Equal(4, first.PixelWidth);
             Assert.Same(first, await cache.LoadBitmapImageAsync(url));
+            // Two threads start loads at once, so their hashes run side by side on pool threads.
+            var bothStarted = new Barrier(2);
+            Task<BitmapImage>[][] loads = await Task.WhenAll(Enumerable.Range(0, 2).Select(_ => Task.Run(() =>
+            {
+                bothStarted.SignalAndWait();
+                return Enumerable.Range(0, 500).Select(i => cache.LoadBitmapImageAsync(url)).ToArray();
+            })));
+            Assert.All(await Task.WhenAll(loads.SelectMany(started => started)), picture => Assert.Same(first, picture));
         }
 
         BitmapImage fromDisk = await new IsolatedStorageCache().LoadBitmapImageAsync(url);
