@@ -221,8 +221,7 @@ namespace Quatetec.Toolkit
 			string path = "/Shared/ShellContent/" + key;
 
 			// a stream can only be read once, so make a copy of its contents and put it in memory
-			byte[] bytes = null;
-			bytes = new byte[streamToSave.Length];
+			byte[] bytes = new byte[streamToSave.Length];
 			streamToSave.Read(bytes, 0, bytes.Length);
 			streamToSave.Position = 0;
 
@@ -306,8 +305,7 @@ namespace Quatetec.Toolkit
 				// SHA1 yields 20 bytes, which BitConverter renders as uppercase hex pairs joined
 				// by hyphens: 40 hex digits plus 19 hyphens gives a 59-character name that is safe
 				// to use as a file name.
-				string result = BitConverter.ToString(d);
-				return result;
+				return BitConverter.ToString(d);
 			});
 		}
 

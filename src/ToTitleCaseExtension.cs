@@ -13,7 +13,7 @@ namespace Quatetec.Toolkit
                 return null;
 
             // Get a character array from it self:
-            char[] characterArray = value.ToString().ToCharArray();
+            char[] characterArray = value.ToCharArray();
 
             // By default, I'm setting the Bool as true:
             bool getStatus = true;
