@@ -16,18 +16,18 @@ namespace Quatetec.Toolkit
             char[] characterArray = value.ToCharArray();
 
             // By default, I'm setting the Bool as true:
-            bool getStatus = true;
+            bool capitalizeNext = true;
 
             for (int i = 0; i < characterArray.Length; i++)
             {
                 // If the Bool is true... then we will attempt to make it upper-case:
-                if (getStatus)
+                if (capitalizeNext)
                 {
                     // Only the character right after a separator is capitalised, even if it is
                     // another separator, so "a  b" becomes "A  b".
                     characterArray[i] = char.ToUpper(characterArray[i]);
-                    // Set the getStatus to false, because we want to make the next letter lower-case:
-                    getStatus = false;
+                    // Set capitalizeNext to false, because we want to make the next letter lower-case:
+                    capitalizeNext = false;
                 }
                 else
                 {
@@ -37,7 +37,7 @@ namespace Quatetec.Toolkit
                         // In this case, we want the next LETTER to be UPPER-CASE
                         // because that should be the first letter of the next word.
                         // Set the current bool as true.
-                        getStatus = true;
+                        capitalizeNext = true;
                     }
                     else
                     {
